@@ -1,0 +1,17 @@
+using Clients.Method.Enums;
+using Clients.Method.Models;
+using RestSharp;
+using Order = Clients.Method.Models.Order;
+
+namespace Clients.Method.Interfaces;
+
+public interface IPurchaseClient
+{
+    RestResponse Purchase(int registerid);
+    
+    RestResponse<Order> Register(int amount, string description, string? mtdRef = null);
+    RestResponse<Order> GetOrder(int registerid);
+    
+    RestResponse<Operation> Reverse(int registerId, int amount);
+    string GetPurchaseLink(int registerId);
+}
