@@ -1,7 +1,6 @@
 // Заглушка платёжного шлюза Method: заказы в памяти, оплату не проводит
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
@@ -87,16 +86,17 @@ namespace Clients.Stubs.MethodGateway
             switch (path)
             {
                 case "/webapi/Register":
+                    id = _orders.Count + 1;
                     order = new XElement("order",
-                        new XElement("id", _orders.Count + 1),
+                        new XElement("id", id),
                         new XElement("state", "REGISTERED"),
                         new XElement("inprogress", 0),
-                        new XElement("date", DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss")),
+                        new XElement("date", Date()),
                         new XElement("amount", query["amount"]),
                         new XElement("currency", query["currency"]),
                         new XElement("life_period", query["life_period"]),
                         new XElement("description", query["description"]));
-                    _orders.Add(_orders.Count + 1, order);
+                    _orders.Add(id, order);
                     return (HttpStatusCode.OK, "application/xml", order.ToString());
                 case "/webapi/Order":
                     return (HttpStatusCode.OK, "application/xml", order!.ToString());
@@ -108,9 +108,9 @@ namespace Clients.Stubs.MethodGateway
                     order!.SetElementValue("state", "CANCELED");
                     var operation = new XElement("operation",
                         new XElement("order_id", id),
-                        new XElement("order_state", "CANCELED"),
+                        new XElement("order_state", order.Element("state")!.Value),
                         new XElement("id", ++_operations),
-                        new XElement("date", DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss")),
+                        new XElement("date", Date()),
                         new XElement("state", "REVERSE"));
                     return (HttpStatusCode.OK, "application/xml", operation.ToString());
             }
@@ -122,6 +122,11 @@ namespace Clients.Stubs.MethodGateway
             var text = string.Concat(values.Append(_key));
             var hash = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(text)));
             return Convert.ToBase64String(Encoding.ASCII.GetBytes(hash));
+        }
+
+        private static string Date()
+        {
+            return DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
         }
 
         private static (HttpStatusCode, string, string) Error(HttpStatusCode status, string description)
