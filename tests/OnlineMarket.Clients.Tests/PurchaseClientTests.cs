@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -9,6 +10,8 @@ using Clients.Method.Models;
 using Clients.Stubs.MethodGateway;
 using LazyCache;
 using Serilog;
+using Serilog.Core;
+using Serilog.Events;
 using Xunit;
 
 namespace Clients.Tests
@@ -17,6 +20,7 @@ namespace Clients.Tests
     {
         private readonly string _server;
         private readonly Gateway _gateway;
+        private readonly LogSink _log = new LogSink();
 
         public PurchaseClientTests()
         {
@@ -36,7 +40,7 @@ namespace Clients.Tests
         private PurchaseClient CreateClient(string key = "test")
         {
             var config = new MethodConfig { Server = _server, Sector = 1, Currency = 643, Key = key };
-            var logger = new LoggerConfiguration().CreateLogger();
+            var logger = new LoggerConfiguration().MinimumLevel.Debug().WriteTo.Sink(_log).CreateLogger();
             return new PurchaseClient(new MethodAuthenticator(config, logger), config, logger, new CachingService());
         }
 
@@ -49,6 +53,7 @@ namespace Clients.Tests
             Assert.Equal(OrderState.REGISTERED, order.State);
             Assert.Equal(15000, order.Amount);
             Assert.Equal("Order 42", order.Description);
+            Assert.DoesNotContain(_log, message => message.Contains("\"test\""));
         }
 
         [Fact]
@@ -110,6 +115,11 @@ namespace Clients.Tests
             Assert.False(response.IsSuccessful);
             Assert.Null(response.Data);
             Assert.Contains("<error>", response.Content);
+        }
+
+        private class LogSink : List<string>, ILogEventSink
+        {
+            public void Emit(LogEvent logEvent) => Add(logEvent.RenderMessage());
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Clients.Method.Clients
             Logger.Debug(
                 "[{Client}] При инициализации клиента был передан следующий конфиг: {@Config}",
 			    nameof(PurchaseClient),
-                configuration);
+                new { configuration.Server, configuration.Sector, configuration.Currency, configuration.LifePeriod, configuration.MtdRef, configuration.TablesMtdRef });
         }
 
         public RestResponse<Order> GetOrder(int registerId)
@@ -111,7 +111,7 @@ namespace Clients.Method.Clients
             Logger.Debug(
                 "[{Client}] В методе регистрации платежа задейстовован конфиг: {@Config}",
                 nameof(PurchaseClient),
-                Configuration);
+                new { Configuration.Server, Configuration.Sector, Configuration.Currency, Configuration.LifePeriod, Configuration.MtdRef, Configuration.TablesMtdRef });
             try
             {
                 long sector = Configuration.Sector;
