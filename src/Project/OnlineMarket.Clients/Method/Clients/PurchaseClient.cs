@@ -21,7 +21,12 @@ namespace Clients.Method.Clients
             Logger.Debug(
                 "[{Client}] При инициализации клиента был передан следующий конфиг: {@Config}",
 			    nameof(PurchaseClient),
-                new { configuration.Server, configuration.Sector, configuration.Currency, configuration.LifePeriod, configuration.MtdRef, configuration.TablesMtdRef });
+                ConfigWithoutKey(configuration));
+        }
+
+        private static object ConfigWithoutKey(MethodConfig configuration)
+        {
+            return new { configuration.Server, configuration.Sector, configuration.Currency, configuration.LifePeriod, configuration.MtdRef, configuration.TablesMtdRef };
         }
 
         public RestResponse<Order> GetOrder(int registerId)
@@ -111,7 +116,7 @@ namespace Clients.Method.Clients
             Logger.Debug(
                 "[{Client}] В методе регистрации платежа задейстовован конфиг: {@Config}",
                 nameof(PurchaseClient),
-                new { Configuration.Server, Configuration.Sector, Configuration.Currency, Configuration.LifePeriod, Configuration.MtdRef, Configuration.TablesMtdRef });
+                ConfigWithoutKey(Configuration));
             try
             {
                 long sector = Configuration.Sector;
