@@ -1,9 +1,6 @@
 using System;
 using System.Net;
-using System.Net.Http;
 using System.Threading.Tasks;
-using Clients.Method.Handlers;
-using Clients.Method.Interfaces;
 using Clients.Method.Models;
 using LazyCache;
 using RestSharp;

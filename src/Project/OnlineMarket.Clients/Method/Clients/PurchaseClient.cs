@@ -1,9 +1,6 @@
 using RestSharp;
 using System;
-using System.Net.Http;
-using System.Xml.Serialization;
 using Clients.Method.Base;
-using Clients.Method.Enums;
 using Clients.Method.Handlers;
 using Clients.Method.Interfaces;
 using Clients.Method.Models;

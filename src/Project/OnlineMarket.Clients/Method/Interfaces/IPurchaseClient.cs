@@ -1,7 +1,5 @@
-using Clients.Method.Enums;
 using Clients.Method.Models;
 using RestSharp;
-using Order = Clients.Method.Models.Order;
 
 namespace Clients.Method.Interfaces;
 

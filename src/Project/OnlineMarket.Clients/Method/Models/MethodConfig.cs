@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Clients.Method.Enums;
-using Newtonsoft.Json;
-using RestSharp;
 using System.Xml.Serialization;
 
 namespace Clients.Method.Models
