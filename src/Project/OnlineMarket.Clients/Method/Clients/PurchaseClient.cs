@@ -68,7 +68,7 @@ namespace Clients.Method.Clients
 
             var uriBuilder = new UriBuilder(Configuration.Server)
             {
-                Path = $"webapi/Purchase",
+                Path = "webapi/Purchase",
                 Query = $"signature={signature}&sector={sector}&id={registerId}",
             };
             var link = uriBuilder.Uri.ToString();
@@ -94,8 +94,7 @@ namespace Clients.Method.Clients
                 .AddQueryParameter("sector", sector, true)
                 .AddQueryParameter("id", registerId, true);
 
-                var response = RestClientExtensions.Execute(RestClient, request, null);
-                return response;
+                return RestClientExtensions.Execute(RestClient, request, null);
             }
             catch (Exception exception)
             {
