@@ -23,7 +23,7 @@ namespace Clients.Method.Models
         public TableRefItem[] TablesMtdRefSerializable
         {
             get { return TablesMtdRef.Select(kv => new TableRefItem { Key = kv.Key, Value = kv.Value }).ToArray(); }
-            set { this.TablesMtdRef = value == null ? new Dictionary<Guid, string>() : value.ToDictionary(x => x.Key, x => x.Value); }
+            set { TablesMtdRef = value == null ? new Dictionary<Guid, string>() : value.ToDictionary(x => x.Key, x => x.Value); }
         }
     }
     
